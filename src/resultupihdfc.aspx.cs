@@ -104,6 +104,7 @@ public partial class ResultUPIHDFC : System.Web.UI.Page
               divTransactionStatus.InnerHtml = setTransactionResponseParams(paramArray);
 
                 FT.LogWriter.WriteLog("ResultUPIHDFC.aspx", "GetUPITick", "Response recorded for Invalid UPI ID | Transaction No: " + paramArray[1] + " ", "PG");
+                return;
             }
             else
             {
@@ -113,8 +114,8 @@ public partial class ResultUPIHDFC : System.Web.UI.Page
             }
 
             // The in-process message needs fields 0 and 1 to be present and the acknowledgement
-            // not to be FAILED. Any other reply is shown as a failure and the elapsed-time counter
-            // is cleared.
+            // not to be FAILED. A FAILED reply has returned above with its processed response; any other
+            // reply is shown as a failure and the elapsed-time counter is cleared.
             if (!string.IsNullOrEmpty(paramArray[0]) && !string.IsNullOrEmpty(paramArray[1]) && !string.IsNullOrEmpty(paramArray[3]) && paramArray[3] != "FAILED")
             {
 
@@ -199,8 +200,8 @@ public partial class ResultUPIHDFC : System.Web.UI.Page
                                 strRes = responseFromUPIHDFC;
                                 paramArray = strRes.ToString().Split('|');
                                 divTransactionStatus.InnerHtml = setTransactionResponseParams(paramArray);
-                                FT.PG.LogWriter.WriteLog("ResultUPIHDFC.aspx", "GetUPITick:Transaction Details:", Convert.ToString(nvcRequestFieldValues), "PG");
-                                FT.PG.LogWriter.WriteLog("ResultUPIHDFC.aspx", "GetUPITick", "Response fetched from API call and Timer disabled ", "PG");
+                                FT.LogWriter.WriteLog("ResultUPIHDFC.aspx", "GetUPITick:Transaction Details:", Convert.ToString(nvcRequestFieldValues), "PG");
+                                FT.LogWriter.WriteLog("ResultUPIHDFC.aspx", "GetUPITick", "Response fetched from API call and Timer disabled ", "PG");
                             }
                             else
                             {
