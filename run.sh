@@ -12,6 +12,7 @@ trap 'kill $! 2>/dev/null; nginx -p "$root/.run" -c "$root/nginx.conf" -s stop 2
 nginx -p "$root/.run" -c "$root/nginx.conf" -e "$root/.run/nginx-error.log"
 echo "Serving http://127.0.0.1:8080/resultupihdfc.aspx (log: src/App_Data/PG.log)"
 if [ "$1" = test ]; then
+    for i in $(seq 60); do curl -sf -o /dev/null http://127.0.0.1:8080/resultupihdfc.aspx && break; sleep 1; done
     dotnet test tests -nologo
 else
     wait
