@@ -5,12 +5,12 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
 {
     public class Database
     {
+        private readonly string connectionString;
+
         public Database(string connectionString)
         {
-            ConnectionString = connectionString;
+            this.connectionString = connectionString;
         }
-
-        public string ConnectionString { get; private set; }
     }
 
     public static class DatabaseFactory
