@@ -153,7 +153,7 @@ public partial class ResultUPIHDFC : System.Web.UI.Page
                         HttpWebRequest request = null;
                         // The validation callback is added to a process-wide delegate chain, so it
                         // affects every outgoing HTTPS call in the application domain.
-                        ServicePointManager.ServerCertificateValidationCallback = (System.Net.Security.RemoteCertificateValidationCallback)Delegate.Combine(ServicePointManager.ServerCertificateValidationCallback, new System.Net.Security.RemoteCertificateValidationCallback(customXertificateValidation));
+                        ServicePointManager.ServerCertificateValidationCallback += new System.Net.Security.RemoteCertificateValidationCallback(customCertificateValidation);
                         ServicePointManager.Expect100Continue = true;
                         // TLS 1.2 is forced process-wide for outgoing connections made after this
                         // point.
@@ -284,7 +284,7 @@ public partial class ResultUPIHDFC : System.Web.UI.Page
       }
       return strResult;
     }
-    private bool customXertificateValidation(Object sender, X509Certificate cert, X509Chain chain, System.Net.Security.SslPolicyErrors error)
+    private bool customCertificateValidation(Object sender, X509Certificate cert, X509Chain chain, System.Net.Security.SslPolicyErrors error)
     {
         // The certificate is accepted only when there are no SSL policy errors.
         return error == System.Net.Security.SslPolicyErrors.None;
