@@ -49,7 +49,6 @@ public partial class ResultUPIHDFC : System.Web.UI.Page
                     // reply and is decrypted here in place, so later code sees the plain value.
                     strReq = UPISecurity.Decrypt(strMeRes, MerchantKey);
                     strMerchantId = UPISecurity.Decrypt(strMerchantId, MerchantKey);
-                    string[] paramarry = strReq.ToString().Split('|');
                     FT.LogWriter.WriteLog("ResultUPIHDFC.aspx", "Page_Load", "Transaction Request initiated", "PG");
                     FT.LogWriter.WriteLog("ResultUPIHDFC.aspx", "Page_Load", "strReq : " + strReq + " ", "PG");
                     GetUPITick(sender, e);
@@ -162,7 +161,7 @@ public partial class ResultUPIHDFC : System.Web.UI.Page
                         HDFCUPIBankRequestInJSON oHDFCUPIBankRequest = new HDFCUPIBankRequestInJSON();
                         oHDFCUPIBankRequest.requestMsg = req;
                         oHDFCUPIBankRequest.pgMerchantId = strMerchantId;
-                        postData = oHDFCUPIBankRequest.GetHDFCUPIBankRequestInJSON().ToString();
+                        postData = oHDFCUPIBankRequest.GetHDFCUPIBankRequestInJSON();
 
                         request = (HttpWebRequest)WebRequest.Create(strURL);
                         request.Method = "POST";
@@ -198,7 +197,7 @@ public partial class ResultUPIHDFC : System.Web.UI.Page
                             if (!string.IsNullOrEmpty(responseFromUPIHDFC))
                             {
                                 strRes = responseFromUPIHDFC;
-                                paramArray = strRes.ToString().Split('|');
+                                paramArray = strRes.Split('|');
                                 divTransactionStatus.InnerHtml = setTransactionResponseParams(paramArray);
                                 FT.LogWriter.WriteLog("ResultUPIHDFC.aspx", "GetUPITick:Transaction Details:", Convert.ToString(nvcRequestFieldValues), "PG");
                                 FT.LogWriter.WriteLog("ResultUPIHDFC.aspx", "GetUPITick", "Response fetched from API call and Timer disabled ", "PG");
@@ -256,7 +255,7 @@ public partial class ResultUPIHDFC : System.Web.UI.Page
         // the response has been processed.
         nvsfVeres.Add("AccountNo", Convert.ToString(Session["AccountNo"]));
         Session["CompTimerDuration"] = null;
-        string transactionStatusDescription = paramsArray[3].ToString();
+        string transactionStatusDescription = paramsArray[3];
         string strResponseCode = paramsArray[6].Trim();
         // Field 3 is logged as the status description. FAILED or SUCCESS is logged as a
         // collect-initialization status, and anything else is logged with the code and the field 4
