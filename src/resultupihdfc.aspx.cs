@@ -242,18 +242,18 @@ public partial class ResultUPIHDFC : System.Web.UI.Page
       {
 
         #region Set Transaction response params
-        NameValueCollection nvsfVeres = new NameValueCollection();
-        nvsfVeres.Add("UPITxnRefNo", paramsArray[0].Trim());
-        nvsfVeres.Add("TxnRefNo", paramsArray[1].Trim());
-        nvsfVeres.Add("Amount", paramsArray[2].Trim());
-        nvsfVeres.Add("ResponseTime", paramsArray[3].Trim());
-        nvsfVeres.Add("Status", paramsArray[4].Trim());
-        nvsfVeres.Add("StatusDescription", paramsArray[5].Trim());
-        nvsfVeres.Add("ResponseCode", paramsArray[6].Trim());
-        nvsfVeres.Add("VPABuyer", paramsArray[8].Trim());
+        NameValueCollection nvcResponseFieldValues = new NameValueCollection();
+        nvcResponseFieldValues.Add("UPITxnRefNo", paramsArray[0].Trim());
+        nvcResponseFieldValues.Add("TxnRefNo", paramsArray[1].Trim());
+        nvcResponseFieldValues.Add("Amount", paramsArray[2].Trim());
+        nvcResponseFieldValues.Add("ResponseTime", paramsArray[3].Trim());
+        nvcResponseFieldValues.Add("Status", paramsArray[4].Trim());
+        nvcResponseFieldValues.Add("StatusDescription", paramsArray[5].Trim());
+        nvcResponseFieldValues.Add("ResponseCode", paramsArray[6].Trim());
+        nvcResponseFieldValues.Add("VPABuyer", paramsArray[8].Trim());
         // The account number must already be stored in Session by the caller. It is cleared once
         // the response has been processed.
-        nvsfVeres.Add("AccountNo", Convert.ToString(Session["AccountNo"]));
+        nvcResponseFieldValues.Add("AccountNo", Convert.ToString(Session["AccountNo"]));
         Session["CompTimerDuration"] = null;
         string transactionStatusDescription = paramsArray[3];
         string strResponseCode = paramsArray[6].Trim();
@@ -270,7 +270,7 @@ public partial class ResultUPIHDFC : System.Web.UI.Page
         }
         
         // The returned markup is assigned to InnerHtml by the callers as it stands.
-        strResult = CommonMethods.ProcessBankResponse("ResultUPIHDFC.aspx", "UPIHDFC", nvsfVeres, "");
+        strResult = CommonMethods.ProcessBankResponse("ResultUPIHDFC.aspx", "UPIHDFC", nvcResponseFieldValues, "");
         #endregion Set Transaction response params
         UPITimer.Enabled = false;
         divUPIHDFCTransLoader.Visible = false;
